@@ -278,8 +278,9 @@ namespace ActiveXLibrary
             lock (file_object)
             {
                 // Serializes the entire uploadList, including every file's BurstRead positions, so
-                // each save records the progress of all operations at once.
-                File.WriteAllText(uploadFileFullName, JsonConvert.SerializeObject(uploadList), Encoding.UTF8);
+                // each save records the progress of all operations at once; it is encrypted as
+                // LoadFile decrypts it.
+                File.WriteAllText(uploadFileFullName, AES.AESEncrypt(JsonConvert.SerializeObject(uploadList),Encoding.UTF8,aesKey,aesVector, System.Security.Cryptography.CipherMode.CBC, System.Security.Cryptography.PaddingMode.PKCS7), Encoding.UTF8);
             }
         }
         /// <summary>
