@@ -14,21 +14,21 @@
 
 int SendMessage(void *hWnd, int Msg, int wParam, void *lParam)
 {
-    static MonoMethod *send = NULL;
     MonoObject *exc = NULL;
     MonoObject *ret;
+    MonoImage *forms;
+    MonoClass *xplat;
+    MonoMethod *send;
     intptr_t wide = wParam;
     void *args[] = { &hWnd, &Msg, &wide, &lParam };
 
-    mono_thread_attach(mono_get_root_domain());
+    /* The caller's own application domain, where its windows are. */
+    mono_thread_attach(mono_domain_get());
+    forms = mono_image_loaded("System.Windows.Forms");
+    xplat = forms ? mono_class_from_name(forms, "System.Windows.Forms", "XplatUI") : NULL;
+    send = xplat ? mono_class_get_method_from_name(xplat, "SendMessage", 4) : NULL;
     if (send == NULL)
-    {
-        MonoImage *forms = mono_image_loaded("System.Windows.Forms");
-        MonoClass *xplat = forms ? mono_class_from_name(forms, "System.Windows.Forms", "XplatUI") : NULL;
-        send = xplat ? mono_class_get_method_from_name(xplat, "SendMessage", 4) : NULL;
-        if (send == NULL)
-            return 0;
-    }
+        return 0;
     ret = mono_runtime_invoke(send, NULL, args, &exc);
     return (exc == NULL && ret != NULL) ? (int)*(intptr_t *)mono_object_unbox(ret) : 0;
 }
