@@ -141,13 +141,13 @@ namespace ActiveXLibrary
         /// </summary>
         public static List<OperationQueue> uploadList = new List<OperationQueue>();
         /// <summary>
-        /// 自定义消息:更新进度
+        /// 自定义消息:更新进度 (WM_USER 0x0400 之上,不与系统消息冲突)
         /// </summary>
-        public const int Custom_UpdateProgress = 0x0010;
+        public const int Custom_UpdateProgress = 0x0400 + 0x0010;
         /// <summary>
         /// 自定义消息:更新结束
         /// </summary>
-        public const int Custom_UpdateFinish = 0x0020;
+        public const int Custom_UpdateFinish = 0x0400 + 0x0020;
         /// <summary>
         /// WindowAPI 发送消息
         /// </summary>

@@ -4,6 +4,7 @@ using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Net;
+using System.Runtime.InteropServices;
 using System.Text.RegularExpressions;
 using System.Threading;
 using System.Windows.Forms;
@@ -86,6 +87,21 @@ namespace ActiveXLibrary.Tests
                 Application.DoEvents();
                 Thread.Sleep(20);
             }
+        }
+
+        [DllImport("User32.dll")]
+        static extern int SendMessage(IntPtr hWnd, int Msg, int wParam, IntPtr lParam);
+
+        [Fact]
+        public void ASystemMessageIsNotTakenForAnUploadMessage()
+        {
+            const int WM_SETCURSOR = 0x0020;
+            IntPtr zeroed = Marshal.AllocHGlobal(1024);
+            Marshal.Copy(new byte[1024], 0, zeroed, 1024);
+            SendMessage(page.Handle, WM_SETCURSOR, 0, zeroed);
+            Application.DoEvents();
+            Marshal.FreeHGlobal(zeroed);
+            Assert.Equal("", scripts.ToString());
         }
 
         [Fact]
