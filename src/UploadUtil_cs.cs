@@ -321,9 +321,9 @@ namespace ActiveXLibrary
 
             //判断文件是否在在上传操作中
             FileQueue _fq = _oq.FileQueueList.FirstOrDefault(a => a.FileID == FileID);
-            // Files are matched by FileID within the operation; for an existing entry the Handle
-            // and FileFullName passed in now are not used, and the saved values drive the
-            // transfer.
+            // Files are matched by FileID within the operation; for an existing entry the
+            // FileFullName passed in now is not used, and the saved values drive the transfer,
+            // but the Handle passed in replaces the saved one (see below).
             if (_fq == null)
             {
                 #region 上传文件为空 新建
@@ -381,6 +381,8 @@ namespace ActiveXLibrary
                 SaveFile();
                 #endregion
             }
+            // A queued file reports to the window that continues it, not the one that queued it.
+            _fq.Handle = Handle;
             // Only a file whose status is not among these five (a new entry starts as Upload) goes
             // on to start transfer; this call returns without doing anything for the rest.
             switch (_fq.Status)

@@ -117,10 +117,9 @@ namespace ActiveXLibrary.Tests
         }
 
         [Fact]
-        public void AFinishTheServerRejectsLeavesTheFileUnfinished()
+        public void AQueuedFileReportsToThePageThatContinuesItAndARejectedFinishLeavesItUnfinished()
         {
             string source = SourceFile(1, 10);
-            UploadUtil upload = new UploadUtil();
             UploadUtil.uploadList.Add(new OperationQueue
             {
                 OperationID = operationID,
@@ -128,16 +127,16 @@ namespace ActiveXLibrary.Tests
                 {
                     new FileQueue
                     {
-                        Handle = page.Handle, OperationID = operationID, FileID = fileID,
+                        Handle = new IntPtr(0x7fff0001), OperationID = operationID, FileID = fileID,
                         FileName = Path.GetFileName(source), FileFullName = source, FileSize = Chunk + 10,
                         FileMD5 = new string('0', 32), BurstSize = Chunk, BurstCount = 2, Status = UploadStatus.Upload,
                         ThreadBurstList = new List<ThreadBurst> { new ThreadBurst { BurstStart = 0, BurstEnd = 1, BurstRead = 0 } }
                     }
                 }
             });
-            upload.Upload(page.Handle, operationID, "", fileID, "");
+            Assert.Equal("ok", page.SuspendContinue(operationID, fileID, "false"));
 
-            WaitFor(() => scripts.ToString().Contains("ActiveXJS.updateItemMessage('" + fileID + "','MD5 of the received file does not match');"));
+            WaitFor(() => ProgressScripts() == 2 && scripts.ToString().Contains("ActiveXJS.updateItemMessage('" + fileID + "','MD5 of the received file does not match');"));
             Assert.Equal(UploadStatus.Upload, Queued().Status);
             Assert.False(File.Exists(Path.Combine(server.Received, Path.GetFileName(source))));
         }
