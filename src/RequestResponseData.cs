@@ -10,11 +10,4 @@ namespace ActiveXLibrary
         public string msg { get; set; }
     }
 
-    public class ResponseDataTime : RequestResponse
-    {
-        public string Data { get; set; }
-        public string Culture { get; set; }
-        public string Format { get; set; }
-    }
-
 }

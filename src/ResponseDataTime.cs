@@ -3,12 +3,8 @@ namespace ActiveXLibrary
     /// <summary>
     /// 基础返回时间
     /// </summary>
-    public class ResponseDataTime
+    public class ResponseDataTime : RequestResponse
     {
-        /// <summary>
-        /// 返回码
-        /// </summary>
-        public int code { get; set; }
         /// <summary>
         /// 时间
         /// </summary>

@@ -314,8 +314,11 @@ namespace ActiveXLibrary
                 /*****获取服务器日期*****/
                 _oq.OperationDate = GetServerDateTime();
                 _oq.FileQueueList = new List<FileQueue>();
-                uploadList.Add(_oq);
-                SaveFile();
+                lock (file_object)
+                {
+                    uploadList.Add(_oq);
+                    SaveFile();
+                }
                 #endregion
             }
 
@@ -377,8 +380,11 @@ namespace ActiveXLibrary
                 #endregion
                 // The file is saved with its ranges before any chunk is sent, so an interrupted
                 // first run still leaves a resumable entry.
-                _oq.FileQueueList.Add(_fq);
-                SaveFile();
+                lock (file_object)
+                {
+                    _oq.FileQueueList.Add(_fq);
+                    SaveFile();
+                }
                 #endregion
             }
             // A queued file reports to the window that continues it, not the one that queued it.
@@ -431,9 +437,9 @@ namespace ActiveXLibrary
                                      _cancelData.Add("HandlerType", "DeleteTmp");
                                      _cancelData.Add("FileID", _paramFileQueue.FileID);
                                      _cancelData.Add("FileName", _paramFileQueue.FileName);
-                                     // uploadList is locked while the entry is removed, because
+                                     // The store's lock is held while the entry is removed, because
                                      // other delegates may be saving the same list at that moment.
-                                     lock (uploadList)
+                                     lock (file_object)
                                      {
                                          OperationQueue _temp = uploadList.FirstOrDefault(a => a.OperationID == _paramFileQueue.OperationID);
                                          _temp.FileQueueList.Remove(_paramFileQueue);
@@ -507,6 +513,7 @@ namespace ActiveXLibrary
                                 // SendMessage is synchronous, so this delegate waits until the
                                 // host window has handled the progress message.
                                 int _result = SendMessage(_paramFileQueue.Handle, Custom_UpdateProgress, 0, _intPtr); //自定义消息进度更新    
+                                System.Runtime.InteropServices.Marshal.FreeHGlobal(_intPtr);
                                 // Pauses 100 ms between chunks.
                                 Thread.Sleep(100);
                              }
@@ -550,6 +557,7 @@ namespace ActiveXLibrary
                                     // Sent with Custom_UpdateFinish, so the host tells a failed
                                     // completion apart from progress updates.
                                     int _result = SendMessage(_paramFileQueue.Handle, Custom_UpdateFinish, 0, _intPtr); //自定义消息更新结束    
+                                    System.Runtime.InteropServices.Marshal.FreeHGlobal(_intPtr);
                                  }
                              }
                              
@@ -646,12 +654,14 @@ namespace ActiveXLibrary
             #region 获取响应情况
             // Throws a WebException for failed HTTP statuses or network errors, which the caller
             // sees as an exception from this method.
-            HttpWebResponse Http_Response = (HttpWebResponse)Http_Request.GetResponse();
-            Stream Http_Response_Stream = Http_Response.GetResponseStream();
-            StreamReader _stream = new StreamReader(Http_Response_Stream, response_encoding);
-            // The whole reply is returned as text decoded with the caller's encoding; the response
-            // objects are left for collection.
-            return _stream.ReadToEnd();
+            using (HttpWebResponse Http_Response = (HttpWebResponse)Http_Request.GetResponse())
+            {
+                Stream Http_Response_Stream = Http_Response.GetResponseStream();
+                StreamReader _stream = new StreamReader(Http_Response_Stream, response_encoding);
+                // The whole reply is returned as text decoded with the caller's encoding; the
+                // response is closed on the way out, which frees its connection.
+                return _stream.ReadToEnd();
+            }
             #endregion
         }
         /// <summary>
@@ -701,10 +711,12 @@ namespace ActiveXLibrary
             #region 获取响应情况
             // Callers parse the returned text as JSON, and UploadUtil.Upload uses it for dates and
             // the Finish result.
-            HttpWebResponse Http_Response = (HttpWebResponse)Http_Request.GetResponse();
-            Stream Http_Response_Stream = Http_Response.GetResponseStream();
-            StreamReader _stream = new StreamReader(Http_Response_Stream, response_encoding);
-            return _stream.ReadToEnd();
+            using (HttpWebResponse Http_Response = (HttpWebResponse)Http_Request.GetResponse())
+            {
+                Stream Http_Response_Stream = Http_Response.GetResponseStream();
+                StreamReader _stream = new StreamReader(Http_Response_Stream, response_encoding);
+                return _stream.ReadToEnd();
+            }
             #endregion
         }
 
@@ -773,6 +785,7 @@ namespace ActiveXLibrary
             MD5CryptoServiceProvider md5 = new MD5CryptoServiceProvider();
             //注意：此处的计算文件MD5值不是直接转换为字符串后计算，因为由字符串转换的文件流已经不是原文件的文件流
             byte[] md5Array = md5.ComputeHash(fileStream);
+            fileStream.Close();
             // BitConverter writes uppercase hex pairs joined by hyphens, for example "AB-CD".
             string md5Str = BitConverter.ToString(md5Array);
             // Removing the hyphens leaves 32 uppercase hex characters, unlike the lowercase chunk

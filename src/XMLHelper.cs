@@ -86,7 +86,7 @@ namespace ActiveXLibrary
                     return false;
                 }
                 XmlElement newElement = xmlDoc.CreateElement(xmlNodeName);
-                newElement.InnerXml = innerText;
+                newElement.InnerText = innerText;
                 if (!CreateAttributeForElement(newElement, xmlAttributeNameValues))
                 {
                     return false;
@@ -119,7 +119,7 @@ namespace ActiveXLibrary
                 {
                     if (sourceXmlNode.Name.ToLower() == xmlNodeName.ToLower())
                     {
-                        sourceXmlNode.InnerXml = innerText;
+                        sourceXmlNode.InnerText = innerText;
                         if (!CreateOrUpdateAttributeForNode(sourceXmlNode, xmlAttributeNameValues)) return false;
                         result = true;
                         break;
@@ -128,7 +128,7 @@ namespace ActiveXLibrary
                 if (!result)
                 {
                     XmlElement newElement = xmlDoc.CreateElement(xmlNodeName);
-                    newElement.InnerXml = innerText;
+                    newElement.InnerText = innerText;
                     if (!CreateAttributeForElement(newElement, xmlAttributeNameValues))
                     {
                         return false;
@@ -272,7 +272,7 @@ namespace ActiveXLibrary
                     }
                     if (xmlNode.Attributes[key] != null)
                     {
-                        break;
+                        continue;
                     }
                     XmlAttribute xmlAttribute = xmlDoc.CreateAttribute(key);
                     xmlAttribute.Value = xmlAttributeNameValues[key];
@@ -306,7 +306,7 @@ namespace ActiveXLibrary
                     }
                     if (xmlElement.Attributes[key] != null)
                     {
-                        break;
+                        continue;
                     }
                     XmlAttribute xmlAttribute = xmlDoc.CreateAttribute(key);
                     xmlAttribute.Value = xmlAttributeNameValues[key];
@@ -439,7 +439,7 @@ namespace ActiveXLibrary
         }
 
         /// <summary>
-        /// 为指定路径的节点删除属性。
+        /// 为指定第一个路径的节点删除属性。
         /// </summary>
         /// <param name="xpath">The string that contains any XSL pattern.</param>
         /// <param name="xmlAttributeName">The indicated attribute.</param>
@@ -448,11 +448,8 @@ namespace ActiveXLibrary
         {
             try
             {
-                XmlNodeList nodeList = xmlDoc.SelectNodes(xpath);
-                foreach (XmlNode node in nodeList)
-                {
-                    if (!DeleteAttributeForElement(node, xmlAttributeName)) return false;
-                }
+                XmlNode node = xmlDoc.SelectSingleNode(xpath);
+                if (node != null && !DeleteAttributeForElement(node, xmlAttributeName)) return false;
             }
             catch
             {

@@ -1,4 +1,5 @@
 using System.Collections.Specialized;
+using System.Xml;
 using ActiveXLibrary;
 using Xunit;
 
@@ -28,6 +29,23 @@ namespace ActiveXLibrary.Tests
             Assert.True(helper.DeleteAttributeForXPath("/Uploads/File", "size"));
             Assert.True(helper.DeleteXmlNodeForXPath("/Uploads/Status"));
             Assert.Equal("<Uploads><File id=\"2\">b.txt</File></Uploads>", helper.xmlDoc.DocumentElement.OuterXml);
+        }
+
+        [Fact]
+        public void TextStaysTextAnExistingAttributeIsSkippedAndDeleteFirstTakesOneNode()
+        {
+            XMLHelper helper = new XMLHelper();
+            helper.CreateXmlDocument("Uploads", "1.0", "utf-8", null);
+            Assert.True(helper.CreateXmlNodeForXPath("/Uploads", "File", "a<b & c", Attributes("id", "1")));
+            Assert.True(helper.CreateOrUpdateXmlNodeForXPath("/Uploads", "Name", "x & y", Attributes("id", "2")));
+            Assert.True(helper.CreateOrUpdateXmlNodeForXPath("/Uploads", "Name", "<z>", null));
+            NameValueCollection more = new NameValueCollection { { "id", "9" }, { "size", "10" } };
+            Assert.True(helper.CreateAttributeForXPathFirst("/Uploads/File", more));
+            Assert.True(helper.CreateAttributeForElement((XmlElement)helper.xmlDoc.SelectSingleNode("/Uploads/Name"), more));
+            Assert.Equal("<Uploads><File id=\"1\" size=\"10\">a&lt;b &amp; c</File><Name id=\"2\" size=\"10\">&lt;z&gt;</Name></Uploads>", helper.xmlDoc.DocumentElement.OuterXml);
+
+            Assert.True(helper.DeleteAttributeForXPathFirst("/Uploads/*", "size"));
+            Assert.Equal("<Uploads><File id=\"1\">a&lt;b &amp; c</File><Name id=\"2\" size=\"10\">&lt;z&gt;</Name></Uploads>", helper.xmlDoc.DocumentElement.OuterXml);
         }
 
         [Fact]
