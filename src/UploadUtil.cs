@@ -504,15 +504,14 @@ namespace ActiveXLibrary
                                 // Fraction of chunks sent, from 0 to 1; after the first of 3
                                 // chunks it is 1 / 3, about 0.333.
                                 _mMessage.ProgressValue = _readByte / _paramFileQueue.BurstCount;
-                                IntPtr _intPtr = IntPtr.Zero;
                                 // Unmanaged memory sized to the struct, whose strings are fixed
                                 // 256-character fields, so the receiving window reads a fixed
                                 // layout.
-                                _intPtr = System.Runtime.InteropServices.Marshal.AllocHGlobal(System.Runtime.InteropServices.Marshal.SizeOf(typeof(UpdateProgressStruct)));  //给指针分配一段结构体大小的内存空间
+                                IntPtr _intPtr = System.Runtime.InteropServices.Marshal.AllocHGlobal(System.Runtime.InteropServices.Marshal.SizeOf(typeof(UpdateProgressStruct)));  //给指针分配一段结构体大小的内存空间
                                 System.Runtime.InteropServices.Marshal.StructureToPtr(_mMessage, _intPtr, true); //将该结构数据复制到分配的内存操作区          
                                 // SendMessage is synchronous, so this delegate waits until the
                                 // host window has handled the progress message.
-                                int _result = SendMessage(_paramFileQueue.Handle, Custom_UpdateProgress, 0, _intPtr); //自定义消息进度更新    
+                                SendMessage(_paramFileQueue.Handle, Custom_UpdateProgress, 0, _intPtr); //自定义消息进度更新    
                                 System.Runtime.InteropServices.Marshal.FreeHGlobal(_intPtr);
                                 // Pauses 100 ms between chunks.
                                 Thread.Sleep(100);
@@ -551,12 +550,11 @@ namespace ActiveXLibrary
                                     _mMessage.OperationID = _paramFileQueue.OperationID;
                                     _mMessage.FileID = _paramFileQueue.FileID;
                                     _mMessage.Message = response.msg;
-                                    IntPtr _intPtr = IntPtr.Zero;
-                                    _intPtr = System.Runtime.InteropServices.Marshal.AllocHGlobal(System.Runtime.InteropServices.Marshal.SizeOf(typeof(UpdateMessageStruct)));  //给指针分配一段结构体大小的内存空间
+                                    IntPtr _intPtr = System.Runtime.InteropServices.Marshal.AllocHGlobal(System.Runtime.InteropServices.Marshal.SizeOf(typeof(UpdateMessageStruct)));  //给指针分配一段结构体大小的内存空间
                                     System.Runtime.InteropServices.Marshal.StructureToPtr(_mMessage, _intPtr, true); //将该结构数据复制到分配的内存操作区          
                                     // Sent with Custom_UpdateFinish, so the host tells a failed
                                     // completion apart from progress updates.
-                                    int _result = SendMessage(_paramFileQueue.Handle, Custom_UpdateFinish, 0, _intPtr); //自定义消息更新结束    
+                                    SendMessage(_paramFileQueue.Handle, Custom_UpdateFinish, 0, _intPtr); //自定义消息更新结束    
                                     System.Runtime.InteropServices.Marshal.FreeHGlobal(_intPtr);
                                  }
                              }
@@ -612,10 +610,10 @@ namespace ActiveXLibrary
             // delimiter.
             Http_Request.ContentType = "multipart/form-data;charset=utf-8;boundary=" + http_form_boundary;
             //定义请求头部结束和开始标志变量
-            byte[] http_form_headerbouaddary_start = Encoding.UTF8.GetBytes("\r\n--" + http_form_boundary + "\r\n");
+            byte[] http_form_headerboundary_start = Encoding.UTF8.GetBytes("\r\n--" + http_form_boundary + "\r\n");
             // The closing delimiter adds two trailing hyphens after the boundary, which ends the
             // multipart body.
-            byte[] http_form_headerbouaddary_end = Encoding.UTF8.GetBytes("\r\n--" + http_form_boundary + "--\r\n");
+            byte[] http_form_headerboundary_end = Encoding.UTF8.GetBytes("\r\n--" + http_form_boundary + "--\r\n");
             //定义头部主要描述信息
             StringBuilder _fileHead = new StringBuilder(string.Format("Content-Disposition:form-data; name=\"file\"; filename=\"{0}\"\r\nContent-Type:application/octet-stream\r\n\r\n", fileName));
             // The file part is always named "file" and sent as application/octet-stream under the
@@ -635,18 +633,18 @@ namespace ActiveXLibrary
                 byte[] http_data_bodys = Encoding.UTF8.GetBytes(data[key]);
                 // The start delimiter begins with CRLF, which closes the previous part's value
                 // before the next part starts.
-                _Http_Physics_Stream.Write(http_form_headerbouaddary_start, 0, http_form_headerbouaddary_start.Length);
+                _Http_Physics_Stream.Write(http_form_headerboundary_start, 0, http_form_headerboundary_start.Length);
                 _Http_Physics_Stream.Write(http_data_headers, 0, http_data_headers.Length);
                 _Http_Physics_Stream.Write(http_data_bodys, 0, http_data_bodys.Length);
             }
             //文件数据参数与操作标志写入
-            _Http_Physics_Stream.Write(http_form_headerbouaddary_start, 0, http_form_headerbouaddary_start.Length);
+            _Http_Physics_Stream.Write(http_form_headerboundary_start, 0, http_form_headerboundary_start.Length);
             // The file part is written after all form fields, so the field values come before the
             // chunk bytes in the body.
             _Http_Physics_Stream.Write(http_form_files_desc, 0, http_form_files_desc.Length);
             // Writes the whole byte array as the file part's content.
             _Http_Physics_Stream.Write(file, 0, file.Length);
-            _Http_Physics_Stream.Write(http_form_headerbouaddary_end, 0, http_form_headerbouaddary_end.Length);
+            _Http_Physics_Stream.Write(http_form_headerboundary_end, 0, http_form_headerboundary_end.Length);
             // Closing the request stream ends the body; GetResponse below then waits for the
             // server's reply.
             _Http_Physics_Stream.Close();
@@ -687,8 +685,8 @@ namespace ActiveXLibrary
             string http_form_boundary = DateTime.Now.Ticks.ToString("X"); //设置头部归档表头信息
             Http_Request.ContentType = "multipart/form-data;charset=utf-8;boundary=" + http_form_boundary;
             //定义请求头部结束和开始标志变量
-            byte[] http_form_headerbouaddary_start = Encoding.UTF8.GetBytes("\r\n--" + http_form_boundary + "\r\n");
-            byte[] http_form_headerbouaddary_end = Encoding.UTF8.GetBytes("\r\n--" + http_form_boundary + "--\r\n");
+            byte[] http_form_headerboundary_start = Encoding.UTF8.GetBytes("\r\n--" + http_form_boundary + "\r\n");
+            byte[] http_form_headerboundary_end = Encoding.UTF8.GetBytes("\r\n--" + http_form_boundary + "--\r\n");
             //归档数据参数写入数据流
             #endregion
             Stream _Http_Physics_Stream = Http_Request.GetRequestStream();
@@ -699,13 +697,13 @@ namespace ActiveXLibrary
                 StringBuilder _dataHead = new StringBuilder(string.Format("Content-Disposition:form-data; name=\"{0}\";\r\n\r\n", key));
                 byte[] http_data_headers = Encoding.UTF8.GetBytes(_dataHead.ToString());
                 byte[] http_data_bodys = Encoding.UTF8.GetBytes(data[key]);
-                _Http_Physics_Stream.Write(http_form_headerbouaddary_start, 0, http_form_headerbouaddary_start.Length);
+                _Http_Physics_Stream.Write(http_form_headerboundary_start, 0, http_form_headerboundary_start.Length);
                 _Http_Physics_Stream.Write(http_data_headers, 0, http_data_headers.Length);
                 _Http_Physics_Stream.Write(http_data_bodys, 0, http_data_bodys.Length);
             }
             // The closing delimiter follows the last field directly; with no fields the body is
             // just this delimiter.
-            _Http_Physics_Stream.Write(http_form_headerbouaddary_end, 0, http_form_headerbouaddary_end.Length);
+            _Http_Physics_Stream.Write(http_form_headerboundary_end, 0, http_form_headerboundary_end.Length);
             _Http_Physics_Stream.Close();
 
             #region 获取响应情况
